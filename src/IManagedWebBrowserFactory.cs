@@ -1,0 +1,9 @@
+namespace Autodesk.Inventor.WebBrowser;
+
+/// <summary>
+/// Each instance it returns is IDisposable.
+/// </summary>
+public interface IManagedWebBrowserFactory
+{
+    IManagedWebBrowser CreateManagedWebBrowser();
+}

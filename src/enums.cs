@@ -1,0 +1,21 @@
+namespace Autodesk.Inventor.WebBrowser
+{
+    public enum EWebBrowserImplementationType
+    {
+        WinForms = 1,
+        Wpf = 2
+    };
+
+    public enum EAuthenticationResult
+    {
+        Approved = 0,
+        Cancelled = 1,
+        Default = 2
+    }
+
+    public enum ECustomScheme
+    {
+        CSN_INVDLGSPAGES = 1,
+        CSN_LOCALFILE = 2
+    }
+}
