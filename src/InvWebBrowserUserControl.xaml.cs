@@ -223,7 +223,7 @@ namespace Autodesk.Inventor.WebBrowser
                 // WPF is dropped without notice.
                 if (Browser != null || this.IsDisposed) { return; }
 
-                if (value == EWebBrowserImplementationType.WinForms || value == EWebBrowserImplementationType.WPF)
+                if (value == EWebBrowserImplementationType.WinForms || value == EWebBrowserImplementationType.Wpf)
                 {
                     _WebBrowserImplementation = value;
                 }

@@ -1,4 +1,3 @@
-using Autodesk.iLogic.Interfaces;
 using System;
 using System.IO.Compression;
 using System.Threading;

@@ -1,4 +1,3 @@
-using Autodesk.iLogic.Interfaces;
 using System;
 using System.Timers;
 using System.Windows;

@@ -18,4 +18,13 @@ namespace Autodesk.Inventor.WebBrowser
         CSN_INVDLGSPAGES = 1,
         CSN_LOCALFILE = 2
     }
+
+    /// <summary>
+    /// Load error codes, numbered like Chromium's network error codes.
+    /// </summary>
+    public enum ErrorCodes
+    {
+        Failed = -2,
+        FileNotFound = -6
+    }
 }
