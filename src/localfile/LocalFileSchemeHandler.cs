@@ -15,7 +15,7 @@ namespace Autodesk.Inventor.WebBrowser.localfile
 
             string baseFolder = Path.GetFullPath(string.IsNullOrEmpty(schemeData) ? "." : schemeData);
             baseFolder = Path.TrimEndingDirectorySeparator(baseFolder) + Path.DirectorySeparatorChar;
-            string fullPath = Path.GetFullPath(Path.Combine(schemeData, filename));
+            string fullPath = Path.GetFullPath(Path.Combine(baseFolder, filename));
 
             if (!fullPath.StartsWith(baseFolder, StringComparison.OrdinalIgnoreCase))
             {
