@@ -226,9 +226,9 @@ namespace Autodesk.Inventor.WebBrowserWV2
         /// </summary>
         private string _Read(string url, ref int httpStatusCode)
         {
-            if (WebBrowserServiceProvider.TryParseCustomSchemeURL(url, out _, out _, out _))
+            if (WebBrowserServiceProvider.TryParseCustomSchemeURL(url, out ECustomScheme scheme, out string fileName, out string schemeData))
             {
-                CustomSchemeStream content = _Service.GetRequestContent(url);
+                CustomSchemeStream content = _Service.GetRequestContent(fileName, scheme, schemeData);
                 if (content == null) { return null; }
                 using (StreamReader reader = new StreamReader(content.Stream))
                 {

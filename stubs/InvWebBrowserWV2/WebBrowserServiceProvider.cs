@@ -65,8 +65,18 @@ namespace Autodesk.Inventor.WebBrowserWV2
         /// </summary>
         public CustomSchemeStream GetRequestContent(string url)
         {
-            if (!TryParseCustomSchemeURL(url, out ECustomScheme scheme, out string fileName, out string schemeData) ||
-                _Schemes == null || Array.IndexOf(_Schemes, scheme) < 0)
+            return TryParseCustomSchemeURL(url, out ECustomScheme scheme, out string fileName, out string schemeData)
+                ? GetRequestContent(fileName, scheme, schemeData)
+                : null;
+        }
+
+        /// <summary>
+        /// Asks the registered callback for a parsed custom-scheme URL; null when its scheme is not
+        /// registered.
+        /// </summary>
+        public CustomSchemeStream GetRequestContent(string fileName, ECustomScheme scheme, string schemeData)
+        {
+            if (_Schemes == null || Array.IndexOf(_Schemes, scheme) < 0)
             {
                 return null;
             }
@@ -87,13 +97,15 @@ namespace Autodesk.Inventor.WebBrowserWV2
         /// </summary>
         public static bool TryParseCustomSchemeURL(string url, out ECustomScheme scheme, out string fileName, out string schemeData)
         {
+            scheme = default;
             fileName = schemeData = null;
             int nameEnd = url.IndexOf("://", StringComparison.Ordinal);
+            string name = nameEnd > 0 ? url.Substring(0, nameEnd) : null;
             foreach (ECustomScheme candidate in Enum.GetValues<ECustomScheme>())
             {
-                scheme = candidate;
-                if (nameEnd > 0 && string.Equals(url.Substring(0, nameEnd), _SchemeName(candidate), StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(name, _SchemeName(candidate), StringComparison.OrdinalIgnoreCase))
                 {
+                    scheme = candidate;
                     string rest = url.Substring(nameEnd + 3);
                     int query = rest.IndexOf('?');
                     fileName = query < 0 ? rest : rest.Substring(0, query);
@@ -102,7 +114,6 @@ namespace Autodesk.Inventor.WebBrowserWV2
                 }
             }
 
-            scheme = default;
             return false;
         }
 
