@@ -81,7 +81,7 @@ namespace Autodesk.Inventor.WebBrowser
                             _IsTurboBuild = !string.IsNullOrEmpty(val);
 
                             if (_IsTurboBuild.Value)
-                                File.WriteAllText(Path.GetTempFileName(), val);
+                                File.WriteAllText(Path.Combine(Path.GetTempPath(), CONFIG_FILE), val);
                         }
                         else
                         {

@@ -120,7 +120,7 @@ namespace Autodesk.Inventor.WebBrowser
                         { 
                             var result = CallEventsHandler.OnQueryCall(name, jsonParameters);
                             // int and bool keep their type in the reply; every other result goes
-                            // back as its ToString text.
+                            // back as its ToString text, and null as null.
                             if (result is int)
                             {
                                 jsCall.RespondQuery((int)result);
@@ -131,7 +131,7 @@ namespace Autodesk.Inventor.WebBrowser
                             }
                             else
                             {
-                                jsCall.RespondQuery(result.ToString());
+                                jsCall.RespondQuery(result?.ToString());
                             }
                         }
                         else
@@ -1183,19 +1183,19 @@ namespace Autodesk.Inventor.WebBrowser
         }
         public void GoBack()
         {
-            Browser.GoBack();
+            Browser?.GoBack();
         }
         public void GoForward()
         {
-            Browser.GoForward();
+            Browser?.GoForward();
         }
         public void Reload(bool ignoreCache = false)
         {
-            Browser.Reload(ignoreCache);
+            Browser?.Reload(ignoreCache);
         }
         public void StopLoad()
         {
-            Browser.StopLoad();
+            Browser?.StopLoad();
         }
 
         /// <summary>
@@ -1321,9 +1321,9 @@ namespace Autodesk.Inventor.WebBrowser
 
             try
             {
-                if (!InvWebBrowserService.IsShuttingDown)
+                if (!InvWebBrowserService.IsShuttingDown && Browser != null)
                 {
-                    CloseBrowser(true);
+                    Browser.Close(true);
                 }
             }
             catch { }

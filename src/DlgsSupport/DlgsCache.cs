@@ -31,7 +31,10 @@ namespace Autodesk.Inventor.WebBrowser.DlgsSupport
                         if (entry.Length > 0 && entry.Name.Length > 0)
                         {
                             MemoryStream stream = new MemoryStream();
-                            entry.Open().CopyTo(stream);
+                            using (Stream entryStream = entry.Open())
+                            {
+                                entryStream.CopyTo(stream);
+                            }
                             byte[] bytes = stream.ToArray();
 
                             zipDictionary.AddOrUpdate(entry.FullName, bytes, (key, value) => bytes);
